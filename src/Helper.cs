@@ -1,0 +1,309 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using IO.Swagger.Api;
+using IO.Swagger.Model;
+using System.Web;
+
+namespace ElveRo
+{
+    /// <summary>
+    /// Static helpers that build the folder tree from the web API and inspect email attachments and
+    /// HTML bodies.
+    /// </summary>
+    public class Helper
+    {
+        public static readonly int HHTTP_SUCCESS_CODE = 200;
+
+        /// <summary>
+        /// Stored in TreeNode.Tag; ItemType is 0 for the portal root and portals, 1 for folders and
+        /// 2 for files.
+        /// </summary>
+        public class ItemData
+        {
+            public long ItemId;
+            public string ItemName;
+            public int ItemType;
+            public ItemData(long itemId, string itemName, int itemType)
+            {
+                ItemId = itemId;
+                ItemName = itemName;
+                ItemType = itemType;
+            }
+
+        }
+
+        /// <summary>
+        /// Returns 0 when the node is null or its Tag is not ItemData, such as a placeholder child.
+        /// </summary>
+        internal static Int64 GetTreeItemId(TreeNode tNode)
+        {
+            if (tNode != null && tNode.Tag is ItemData)
+            {
+                return ((ItemData)tNode.Tag).ItemId;
+            }
+
+            return 0;
+        }
+
+        internal static string GetTreeItemName(TreeNode tNode)
+        {
+            if (tNode != null && tNode.Tag is ItemData)
+            {
+                return ((ItemData)tNode.Tag).ItemName;
+            }
+
+            return "";
+        }
+
+        /// <summary>
+        /// Returns 0 for untagged nodes, which is the same value used for the portal root and
+        /// portals.
+        /// </summary>
+        internal static int GetTreeItemType(TreeNode tNode)
+        {
+            if (tNode != null && tNode.Tag is ItemData)
+            {
+                return ((ItemData)tNode.Tag).ItemType;
+            }
+
+            return 0;
+        }
+
+        //load folders into EvveTix folders tree view control
+
+        public static void LoadEvveTixFolders(TreeView treeViewFolders, TreeNode tNode = null, string accessToken = null, string sender_email = null, bool loadFiles = false, int fileInLastSelectedFolderId = 0)
+        {
+            // Each call builds a new API client and sets the bearer header on it.
+            var instance = new FolderApi();
+            instance.Configuration.AddDefaultHeader("Authorization", "Bearer " + accessToken);
+
+            ApiResponse<InlineResponse200> result;
+
+            var InsertNode = treeViewFolders.Nodes;
+
+            // A null node or one without ItemData lists the top level by sending a Body with no
+            // folder id.
+            if (tNode == null || !(tNode.Tag is ItemData))
+            {
+                result = instance.ListingPostWithHttpInfo(new Body());
+            }
+            else
+            {
+                // The synthetic "Portals" node has no server listing, so expanding it never makes
+                // an API call.
+                if (((ItemData)tNode.Tag).ItemName.ToString() == "portal_root")
+                {
+                    return;
+                }
+                // Narrows the long id to Int32 to match the request Body; ids above Int32.MaxValue
+                // would overflow.
+                Int32 folderId = (Int32)((ItemData)tNode.Tag).ItemId;
+                result = instance.ListingPostWithHttpInfo(new Body(folderId));
+                InsertNode = tNode.Nodes;
+            }
+
+            // A non-200 status shows a dialog and then throws, so callers must handle the
+            // exception.
+            if (result.StatusCode != HHTTP_SUCCESS_CODE)
+            {
+                MessageBox.Show(String.Format("Oops! Something went wrong on EvveTix web site. Response.StatusCode = {0}.\nWe made a note of it and someone will look into this issue shortly.\nIf the problem persists, please restart Outlook or contact EvveTix at support@vendor.example. Sending was canceled", result.StatusCode), "EvveTix alert");
+                throw new Exception(String.Format("Oops! Something went wrong on EvveTix web site. Response.StatusCode = {0}.\nWe made a note of it and someone will look into this issue shortly.\nIf the problem persists, please restart Outlook or contact EvveTix at support@vendor.example. Sending was canceled", result.StatusCode));
+            }
+
+            // Children are cleared only after a successful response, so a failed call leaves the
+            // existing nodes in place.
+            InsertNode.Clear();
+            // load portals on the root
+            if (tNode == null)
+            {
+                var portalApi = new PortalApi();
+                portalApi.Configuration.AddDefaultHeader("Authorization", "Bearer " + accessToken);
+                ApiResponse<InlineResponse2014> portalDataResult = portalApi.PortalsListPostWithHttpInfo();
+
+                TreeNode prootNode = null;
+
+                // Portals are fetched only for the root load, so expanding a folder never re-adds
+                // them.
+                if (portalDataResult.Data.Success == true)
+                {
+                    foreach (Portal p in portalDataResult.Data.Portals.Where(w => {
+                        if(sender_email!=null)
+                        {
+                            // Keeps only portals where sender_email is an invite or a member,
+                            // compared without case; a null sender keeps every portal.
+                            return w.Invites.Exists(e => e.Email.ToUpper() == sender_email.ToUpper()) || w.Members.Exists(e => e.Email.ToUpper() == sender_email.ToUpper());
+                        }
+                        else
+                            return true;
+                }))
+                    {
+                        // The "Portals" node is created lazily, so it never appears when no portal
+                        // matches.
+                        if (prootNode == null)
+                        {
+                            prootNode = InsertNode.Add("Portals");
+                            prootNode.Tag = new ItemData(-1, "portal_root", 0);
+                        }
+                        TreeNode portalNode = prootNode.Nodes.Add(p.Name);
+                        portalNode.Tag = new ItemData(p.Id ?? -1, p.Name, 0);
+                        // An empty child makes the node show an expand arrow until its real
+                        // contents are loaded.
+                        portalNode.Nodes.Add("");
+                        // Portal ids and folder ids are compared with the same value, so a portal
+                        // whose id equals the saved folder id is also selected.
+                        if (fileInLastSelectedFolderId == p.Id)
+                        {
+                            treeViewFolders.SelectedNode = portalNode;
+                        };
+                    }
+                }
+                if (prootNode != null)
+                {
+                    prootNode.Expand();
+                }
+            }
+
+            // load folders and files of the current folder
+
+            if (result.Data.Success == true)
+            {
+                // A folder is a Number1 entry with no extension.
+                foreach (Listing foldersArr in result.Data.Listing.Where(w => w.Type == Listing.TypeEnum.Number1 && string.IsNullOrEmpty(w.Extension)))
+                {
+                    TreeNode node = InsertNode.Add(foldersArr.Name);
+                    node.Tag = new ItemData(foldersArr.Id ?? -1, foldersArr.Name, 1);
+                    if (fileInLastSelectedFolderId == foldersArr.Id)
+                    {
+                        treeViewFolders.SelectedNode = node;
+                    };
+                    if (tNode == null)
+                    {
+                        // When the top level holds exactly one folder, its contents are loaded and
+                        // expanded at once, so the user does not have to open it.
+                        if (result.Data.Listing.Count(w => w.Type == Listing.TypeEnum.Number1 && string.IsNullOrEmpty(w.Extension)) == 1)
+                        {
+                            // This replaces result, so the file loop after this block lists the
+                            // single folder's files, not the top level's.
+                            result = instance.ListingPostWithHttpInfo(new Body((int?)foldersArr.Id));
+
+                            if (result.StatusCode != HHTTP_SUCCESS_CODE)
+                            {
+                                MessageBox.Show(String.Format("Oops! Something went wrong on EvveTix web site. Response.StatusCode = {0}.\nWe made a note of it and someone will look into this issue shortly.\nIf the problem persists, please restart Outlook or contact EvveTix at support@vendor.example. Sending was canceled", result.StatusCode), "EvveTix alert");
+                                throw new Exception(String.Format("Oops! Something went wrong on EvveTix web site. Response.StatusCode = {0}.\nWe made a note of it and someone will look into this issue shortly.\nIf the problem persists, please restart Outlook or contact EvveTix at support@vendor.example. Sending was canceled", result.StatusCode));
+                            }
+
+                            foreach (Listing subfoldersArr in result.Data.Listing.Where(w => w.Type == Listing.TypeEnum.Number1 && string.IsNullOrEmpty(w.Extension)))
+                            {
+                                TreeNode subnode = node.Nodes.Add(subfoldersArr.Name);
+                                subnode.Tag = new ItemData(subfoldersArr.Id ?? -1, subfoldersArr.Name, 1);
+                                subnode.Nodes.Add("");
+                                if (fileInLastSelectedFolderId == subfoldersArr.Id)
+                                {
+                                    treeViewFolders.SelectedNode = subnode;
+                                };
+                            }
+
+                            foreach (Listing subfileArr in result.Data.Listing.Where(w => w.Type == Listing.TypeEnum.Number2))
+                            {
+                                TreeNode subnode = node.Nodes.Add(subfileArr.Name);
+                                subnode.Tag = new ItemData(subfileArr.Id ?? -1, subfileArr.Name, 2);
+                            }
+                            node.Expand();
+                            // Skips the placeholder, because the children have already been
+                            // loaded.
+                            continue;
+                        }
+                    }
+
+                    node.Nodes.Add("");
+                }
+
+                // load folders files to the base folder
+
+                foreach (Listing fileArr in result.Data.Listing.Where(w => w.Type == Listing.TypeEnum.Number2))
+                {
+                    TreeNode node = InsertNode.Add(fileArr.Name);
+                    node.Tag = new ItemData(fileArr.Id ?? -1, fileArr.Name, 2);
+                }
+            }
+
+        }
+
+        /// <summary>
+        /// Check if some file is image type
+        /// </summary>
+        /// <param name="fileName">File name</param>
+        /// <returns>Is image type</returns>
+        public static bool IsImage(string fileName)
+        {
+            // Only the extension is checked through the MIME map; unknown extensions map to a
+            // non-image type.
+            return (MimeMapping.GetMimeMapping(fileName).StartsWith("image/"));
+        }
+
+
+        /// <summary>
+        /// Check if email contain image
+        /// </summary>
+        /// <param name="htmlBody">HTML Email body</param>
+        /// <param name="fileName">Attached filename</param>
+        /// <param name="imageCid">Image content ID</param>
+        /// <returns>Has image content</returns>
+        internal static bool BodyHtmlContainsImage(string htmlBody, string fileName, ref string imageCid)
+        {
+            var htmlContainsImage = false;
+            // Captures the text between "cid:"+fileName and the next double quote; the file name
+            // is escaped so regex characters in it match literally.
+            System.Text.RegularExpressions.Regex r = new System.Text.RegularExpressions.Regex("cid:" + System.Text.RegularExpressions.Regex.Escape(fileName ?? "") + "(.*?)\"");
+            System.Text.RegularExpressions.Match m = r.Match(htmlBody);
+
+            // Groups.Count is always 2 for this pattern, even without a match, so this does not
+            // show that the body holds the image.
+            if (m.Groups.Count > 1)
+            {
+                imageCid = m.Groups[1].ToString();
+                return true;
+            }
+            return htmlContainsImage;
+        }
+
+
+        /// <summary>
+        /// Yields the parents of item, nearest first, and leaves item itself out; a null item
+        /// yields nothing.
+        /// </summary>
+        public static IEnumerable<TItem> GetAncestors<TItem>(
+            TItem item,
+            Func<TItem, TItem> getParentFunc)
+        {
+            if (getParentFunc == null)
+            {
+                throw new ArgumentNullException(nameof(getParentFunc));
+            }
+
+            if (item == null) yield break;
+            var curItem = getParentFunc(item);
+            while (curItem != null)
+            {
+                yield return curItem;
+                curItem = getParentFunc(curItem);
+            }
+        }
+        /// <summary>
+        /// Yields node and then all of its descendants, depth first, in pre-order.
+        /// </summary>
+        public static IEnumerable<TreeNode> GetNodeBranch(TreeNode node)
+        {
+            yield return node;
+
+            foreach (TreeNode child in node.Nodes)
+                foreach (TreeNode c in GetNodeBranch(child))
+                    yield return c;
+        }
+
+    }
+}
