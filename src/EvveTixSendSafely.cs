@@ -294,7 +294,6 @@ namespace ElveRo
                             if (!Helper.IsImage(oEmail.Attachments[i].FileName) || oSendSafelyParameters.action == EvveTixAction.Crypt)
                             {
                                 oEmail.Attachments[i].Delete();
-                                oEmail.Attachments.Remove(i);
                                 // Removing an item shifts the later ones down, so the index is
                                 // stepped back to revisit the same position.
                                 i--;

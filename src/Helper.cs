@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using IO.Swagger.Api;
+using IO.Swagger.Client;
 using IO.Swagger.Model;
 using System.Web;
 
@@ -186,17 +187,15 @@ namespace ElveRo
                         // expanded at once, so the user does not have to open it.
                         if (result.Data.Listing.Count(w => w.Type == Listing.TypeEnum.Number1 && string.IsNullOrEmpty(w.Extension)) == 1)
                         {
-                            // This replaces result, so the file loop after this block lists the
-                            // single folder's files, not the top level's.
-                            result = instance.ListingPostWithHttpInfo(new Body((int?)foldersArr.Id));
+                            var subResult = instance.ListingPostWithHttpInfo(new Body((int?)foldersArr.Id));
 
-                            if (result.StatusCode != HHTTP_SUCCESS_CODE)
+                            if (subResult.StatusCode != HHTTP_SUCCESS_CODE)
                             {
-                                MessageBox.Show(String.Format("Oops! Something went wrong on EvveTix web site. Response.StatusCode = {0}.\nWe made a note of it and someone will look into this issue shortly.\nIf the problem persists, please restart Outlook or contact EvveTix at support@vendor.example. Sending was canceled", result.StatusCode), "EvveTix alert");
-                                throw new Exception(String.Format("Oops! Something went wrong on EvveTix web site. Response.StatusCode = {0}.\nWe made a note of it and someone will look into this issue shortly.\nIf the problem persists, please restart Outlook or contact EvveTix at support@vendor.example. Sending was canceled", result.StatusCode));
+                                MessageBox.Show(String.Format("Oops! Something went wrong on EvveTix web site. Response.StatusCode = {0}.\nWe made a note of it and someone will look into this issue shortly.\nIf the problem persists, please restart Outlook or contact EvveTix at support@vendor.example. Sending was canceled", subResult.StatusCode), "EvveTix alert");
+                                throw new Exception(String.Format("Oops! Something went wrong on EvveTix web site. Response.StatusCode = {0}.\nWe made a note of it and someone will look into this issue shortly.\nIf the problem persists, please restart Outlook or contact EvveTix at support@vendor.example. Sending was canceled", subResult.StatusCode));
                             }
 
-                            foreach (Listing subfoldersArr in result.Data.Listing.Where(w => w.Type == Listing.TypeEnum.Number1 && string.IsNullOrEmpty(w.Extension)))
+                            foreach (Listing subfoldersArr in subResult.Data.Listing.Where(w => w.Type == Listing.TypeEnum.Number1 && string.IsNullOrEmpty(w.Extension)))
                             {
                                 TreeNode subnode = node.Nodes.Add(subfoldersArr.Name);
                                 subnode.Tag = new ItemData(subfoldersArr.Id ?? -1, subfoldersArr.Name, 1);
@@ -207,7 +206,7 @@ namespace ElveRo
                                 };
                             }
 
-                            foreach (Listing subfileArr in result.Data.Listing.Where(w => w.Type == Listing.TypeEnum.Number2))
+                            foreach (Listing subfileArr in subResult.Data.Listing.Where(w => w.Type == Listing.TypeEnum.Number2))
                             {
                                 TreeNode subnode = node.Nodes.Add(subfileArr.Name);
                                 subnode.Tag = new ItemData(subfileArr.Id ?? -1, subfileArr.Name, 2);
@@ -261,9 +260,7 @@ namespace ElveRo
             System.Text.RegularExpressions.Regex r = new System.Text.RegularExpressions.Regex("cid:" + System.Text.RegularExpressions.Regex.Escape(fileName ?? "") + "(.*?)\"");
             System.Text.RegularExpressions.Match m = r.Match(htmlBody);
 
-            // Groups.Count is always 2 for this pattern, even without a match, so this does not
-            // show that the body holds the image.
-            if (m.Groups.Count > 1)
+            if (m.Success)
             {
                 imageCid = m.Groups[1].ToString();
                 return true;

@@ -1,6 +1,5 @@
 using Microsoft.Office.Interop.Outlook;
 using Microsoft.Office.Tools.Ribbon;
-using EvveTixConfigure.Module;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 

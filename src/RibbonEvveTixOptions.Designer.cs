@@ -60,13 +60,7 @@ namespace ElveRo
         }
 
         #endregion
-    }
 
-    partial class ThisRibbonCollection
-    {
-        internal RibbonEvveTixOptions RibbonEvveTixOptions
-        {
-            get { return this.GetRibbon<RibbonEvveTixOptions>(); }
-        }
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton Options;
     }
 }

@@ -83,6 +83,7 @@ namespace ElveRo
 
         internal Microsoft.Office.Tools.Ribbon.RibbonGroup EvveTix;
         private Microsoft.Office.Tools.Ribbon.RibbonTab tab1;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton buttonSendSafely;
     }
 
     partial class ThisRibbonCollection

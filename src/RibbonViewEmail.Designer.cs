@@ -86,5 +86,6 @@ namespace ElveRo
 
         internal Microsoft.Office.Tools.Ribbon.RibbonTab tab1;
         internal Microsoft.Office.Tools.Ribbon.RibbonGroup EvveTix;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton buttonView;
     }
 }

@@ -177,6 +177,10 @@ namespace ElveRo
                     return false;
                 }
             }
+            else if (action == EvveTixAction.FileIn)
+            {
+                return CheckFileInRestrictions(ref oEmail, ref warningMsg);
+            }
 
             return true;
         }

@@ -1,0 +1,187 @@
+// Test helpers: the stand-in server on a root of the test's own, the add-in loaded as the stand-in
+// Outlook loads it, and a WinForms loop whose dialogs the test answers.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Windows.Forms;
+using ElveRo;
+using Microsoft.Office.Interop.Outlook;
+using Microsoft.Office.Tools.Ribbon;
+using Xunit;
+using Application = System.Windows.Forms.Application;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace ElveRo.Tests
+{
+    public sealed class Server : IDisposable
+    {
+        public readonly string Root = Temp();
+        private readonly Process process;
+
+        /// <summary>Starts the server on a root holding the given folders and files ("a/b.pdf"),
+        /// points the add-in at it and signs in.</summary>
+        public Server(params string[] entries)
+        {
+            foreach (var entry in entries)
+            {
+                var path = Path.Combine(this.Root, entry);
+                Directory.CreateDirectory(Path.GetDirectoryName(path));
+                if (Path.HasExtension(entry)) File.WriteAllText(path, "content of " + entry); else Directory.CreateDirectory(path);
+            }
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var url = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            var dll = Path.Combine(Harness.RepoRoot, "stubs", "Server", "bin", "Debug", "net10.0", "Server.dll");
+            this.process = Process.Start(new ProcessStartInfo("dotnet", $"\"{dll}\" --urls {url} --root \"{this.Root}\"") { UseShellExecute = false, RedirectStandardOutput = true });
+            this.process.BeginOutputReadLine();
+            Properties.Settings.Default.BaseAddress = url;
+            Properties.Settings.Default.AccessToken = "";
+            for (int i = 0; i < 100 && !ThisAddIn.CheckAccessToken(); i++) Thread.Sleep(200);
+            Assert.True(ThisAddIn.CheckAccessToken());
+        }
+
+        public string State(string path) { return Path.Combine(this.Root, ".evvetix", path); }
+
+        public void Dispose()
+        {
+            if (!this.process.HasExited) this.process.Kill();
+            this.process.WaitForExit();
+        }
+
+        public static string Temp()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "elvero-tests", Guid.NewGuid().ToString());
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+    }
+
+    public static class Harness
+    {
+        private static RibbonBase[] ribbons;
+
+        public static string RepoRoot
+        {
+            get
+            {
+                var dir = AppDomain.CurrentDomain.BaseDirectory;
+                while (!File.Exists(Path.Combine(dir, "ElveRo.slnx"))) dir = Path.GetDirectoryName(dir);
+                return dir;
+            }
+        }
+
+        /// <summary>The add-in's ribbon, created once as the host creates them.</summary>
+        public static T Ribbon<T>() where T : RibbonBase
+        {
+            if (ribbons == null)
+            {
+                var addIn = new ThisAddIn(new Microsoft.Office.Tools.Outlook.OutlookFactory(), null) { Application = new Microsoft.Office.Interop.Outlook.Application() };
+                ribbons = addIn.RequestRibbons().Cast<RibbonBase>().ToArray();
+            }
+            return ribbons.OfType<T>().Single();
+        }
+
+        /// <summary>A draft from alice@example.com whose attachments are files made with the given names.</summary>
+        public static MailItem Draft(string to, string subject, string body, params string[] attachments)
+        {
+            MailItem.MailFolder = Server.Temp();
+            var mail = new MailItem { To = to, Subject = subject, Body = body, Sender = new AddressEntry("alice@example.com"), SendUsingAccount = new Account { SmtpAddress = "alice@example.com" } };
+            var dir = Server.Temp();
+            foreach (var name in attachments)
+            {
+                File.WriteAllText(Path.Combine(dir, name), "content of " + name);
+                mail.Attachments.Add(Path.Combine(dir, name));
+            }
+            return mail;
+        }
+
+        /// <summary>The mail that Send() stored, or null.</summary>
+        public static MailItem Sent()
+        {
+            var dir = Directory.GetDirectories(MailItem.MailFolder).FirstOrDefault();
+            return dir == null ? null : MailItem.Load(dir);
+        }
+
+        public static string[] Names(MailItem mail)
+        {
+            return mail.Attachments.Items.Select(a => a.FileName).OrderBy(n => n).ToArray();
+        }
+
+        /// <summary>Clicks the ribbon button with the mail's inspector as context, in a WinForms loop
+        /// that runs until done() or a minute has passed. Each dialog is handed to answer once; message
+        /// boxes are closed and their texts returned.</summary>
+        public static List<string> Click(RibbonButton button, MailItem mail, Func<bool> done, Action<Form> answer = null)
+        {
+            return Run(() => button.PerformClick(new Inspector(mail)), done, answer);
+        }
+
+        public static List<string> Run(System.Action start, Func<bool> done, Action<Form> answer)
+        {
+            var messages = new List<string>();
+            var thread = new Thread(() =>
+            {
+                var seen = new HashSet<Form>();
+                var deadline = DateTime.Now.AddMinutes(1);
+                var starter = new System.Windows.Forms.Timer { Interval = 100 };
+                starter.Tick += (s, e) => { starter.Stop(); start(); };
+                starter.Start();
+                var timer = new System.Windows.Forms.Timer { Interval = 200 };
+                timer.Tick += (s, e) =>
+                {
+                    foreach (var form in Application.OpenForms.Cast<Form>().ToList())
+                    {
+                        if (form.Visible && seen.Add(form))
+                        {
+                            form.BeginInvoke(new System.Action(() =>
+                            {
+                                var text = form.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+                                if (text != null) { lock (messages) messages.Add((string)text.GetValue(form)); form.Close(); }
+                                else answer?.Invoke(form);
+                            }));
+                        }
+                    }
+                    if (done() || DateTime.Now > deadline) { timer.Stop(); Application.ExitThread(); }
+                };
+                timer.Start();
+                Application.Run();
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            thread.Join();
+            return messages;
+        }
+
+        public static T Control<T>(Form form, string name) where T : Control
+        {
+            return (T)form.Controls.Find(name, true).Single();
+        }
+
+        public static void Click(Form form, string button)
+        {
+            Control<Button>(form, button).PerformClick();
+        }
+
+        /// <summary>Checks the choice and selects the tree node with that path ("Docs/a.pdf"), then OK.</summary>
+        public static void Choose(Form form, string choice, string node = null)
+        {
+            if (choice == null) return;
+            Control<RadioButton>(form, choice).Checked = true;
+            var tree = Control<TreeView>(form, "treeViewFolders");
+            var nodes = tree.Nodes;
+            foreach (var name in (node ?? "").Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                tree.SelectedNode = nodes.Cast<TreeNode>().Single(n => n.Text == name);
+                tree.SelectedNode.Expand();
+                nodes = tree.SelectedNode.Nodes;
+            }
+            Click(form, "buttonOK");
+        }
+    }
+}
