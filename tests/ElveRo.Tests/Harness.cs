@@ -114,23 +114,36 @@ namespace ElveRo.Tests
             return mail.Attachments.Items.Select(a => a.FileName).OrderBy(n => n).ToArray();
         }
 
-        /// <summary>Clicks the ribbon button with the mail's inspector as context, in a WinForms loop
-        /// that runs until done() or a minute has passed. Each dialog is handed to answer once; message
-        /// boxes are closed and their texts returned.</summary>
+        /// <summary>Clicks the ribbon button with the mail's inspector as context.</summary>
         public static List<string> Click(RibbonButton button, MailItem mail, Func<bool> done, Action<Form> answer = null)
         {
             return Run(() => button.PerformClick(new Inspector(mail)), done, answer);
         }
 
+        private static Control ui;
+
+        /// <summary>Runs start on the one UI thread of the tests (Mono's timers fail on a second
+        /// one), until done(), a message box or a minute has passed. Each dialog is handed to answer
+        /// once; message boxes are closed and their texts returned. What start throws is thrown again.</summary>
         public static List<string> Run(System.Action start, Func<bool> done, Action<Form> answer)
         {
+            if (ui == null)
+            {
+                var ready = new ManualResetEvent(false);
+                var thread = new Thread(() => { ui = new Control(); ui.CreateControl(); ready.Set(); Application.Run(); }) { IsBackground = true };
+                thread.SetApartmentState(ApartmentState.STA);
+                thread.Start();
+                ready.WaitOne();
+            }
             var messages = new List<string>();
-            var thread = new Thread(() =>
+            var finished = new ManualResetEvent(false);
+            Exception error = null;
+            ui.BeginInvoke(new System.Action(() =>
             {
                 var seen = new HashSet<Form>();
                 var deadline = DateTime.Now.AddMinutes(1);
                 var starter = new System.Windows.Forms.Timer { Interval = 100 };
-                starter.Tick += (s, e) => { starter.Stop(); start(); };
+                starter.Tick += (s, e) => { starter.Stop(); try { start(); } catch (Exception ex) { error = ex; } };
                 starter.Start();
                 var timer = new System.Windows.Forms.Timer { Interval = 200 };
                 timer.Tick += (s, e) =>
@@ -147,14 +160,12 @@ namespace ElveRo.Tests
                             }));
                         }
                     }
-                    if (done() || DateTime.Now > deadline) { timer.Stop(); Application.ExitThread(); }
+                    if (error != null || messages.Count > 0 || done() || DateTime.Now > deadline) { timer.Stop(); finished.Set(); }
                 };
                 timer.Start();
-                Application.Run();
-            });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            thread.Join();
+            }));
+            finished.WaitOne();
+            if (error != null) throw error;
             return messages;
         }
 
