@@ -88,6 +88,14 @@ namespace ElveRo.Tests
             return ribbons.OfType<T>().Single();
         }
 
+        /// <summary>An API client that sends the stored token.</summary>
+        public static T Api<T>() where T : IO.Swagger.Api.ApiBase, new()
+        {
+            var api = new T();
+            api.Configuration.AddDefaultHeader("Authorization", "Bearer " + Properties.Settings.Default.AccessToken);
+            return api;
+        }
+
         /// <summary>A draft from alice@example.com whose attachments are files made with the given names.</summary>
         public static MailItem Draft(string to, string subject, string body, params string[] attachments)
         {
@@ -124,7 +132,7 @@ namespace ElveRo.Tests
 
         /// <summary>Runs start on the one UI thread of the tests (Mono's timers fail on a second
         /// one), until done(), a message box or a minute has passed. Each dialog is handed to answer
-        /// once; message boxes are closed and their texts returned. What start throws is thrown again.</summary>
+        /// once; message boxes are closed and their texts returned, as are the errors of answer. What start throws is thrown again.</summary>
         public static List<string> Run(System.Action start, Func<bool> done, Action<Form> answer)
         {
             if (ui == null)
@@ -156,7 +164,7 @@ namespace ElveRo.Tests
                             {
                                 var text = form.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
                                 if (text != null) { lock (messages) messages.Add((string)text.GetValue(form)); form.Close(); }
-                                else answer?.Invoke(form);
+                                else try { answer?.Invoke(form); } catch (Exception ex) { lock (messages) messages.Add(ex.ToString()); }
                             }));
                         }
                     }
@@ -179,7 +187,8 @@ namespace ElveRo.Tests
             Control<Button>(form, button).PerformClick();
         }
 
-        /// <summary>Checks the choice and selects the tree node with that path ("Docs/a.pdf"), then OK.</summary>
+        /// <summary>Checks the choice and selects the tree node with that path ("Docs/a.pdf", whose
+        /// folder is open already), then OK.</summary>
         public static void Choose(Form form, string choice, string node = null)
         {
             if (choice == null) return;
@@ -189,7 +198,6 @@ namespace ElveRo.Tests
             foreach (var name in (node ?? "").Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 tree.SelectedNode = nodes.Cast<TreeNode>().Single(n => n.Text == name);
-                tree.SelectedNode.Expand();
                 nodes = tree.SelectedNode.Nodes;
             }
             Click(form, "buttonOK");

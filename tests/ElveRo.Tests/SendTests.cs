@@ -93,11 +93,11 @@ namespace ElveRo.Tests
         [Fact]
         public void AttachAddsTheChosenFileAndSendsNothing()
         {
-            using (new Server("Docs/contract.pdf", "Other/"))
+            using (new Server("contract.pdf", "Docs/", "Other/"))
             {
                 var mail = Harness.Draft("bob@example.com", "Contract", "Here");
-                Send(mail, () => mail.Attachments.Count > 0, "radioButtonAttach", "Docs/contract.pdf");
-                Assert.Equal("content of Docs/contract.pdf", System.Text.Encoding.UTF8.GetString(mail.Attachments[1].Content));
+                Assert.Empty(Send(mail, () => mail.Attachments.Count > 0, "radioButtonAttach", "contract.pdf"));
+                Assert.Equal("content of contract.pdf", System.Text.Encoding.UTF8.GetString(mail.Attachments[1].Content));
                 Assert.Null(Sent());
             }
         }
@@ -105,10 +105,43 @@ namespace ElveRo.Tests
         [Fact]
         public void FileInWithoutADocumentIsRefused()
         {
-            using (new Server("Docs/"))
+            using (new Server("Docs/", "Other/"))
             {
                 var messages = Send(Harness.Draft("bob@example.com", "Contract", "Here", "logo.png"), () => false, "radioButtonFileIn", "Docs");
                 Assert.Contains("Please attach at least one file", messages.Single());
+            }
+        }
+
+        [Fact]
+        public void EmptySubjectAnsweredNoSendsNothing()
+        {
+            using (new Server())
+            {
+                var mail = Harness.Draft("bob@example.com", "", "Here", "a.pdf");
+                var asked = false;
+                Click(Ribbon<RibbonSendSequred>().buttonSendSafely, mail, () => asked && System.Windows.Forms.Application.OpenForms.Count == 0, form =>
+                {
+                    asked = form is EmptySubjectForm;
+                    Click(form, "buttonNo");
+                });
+                Assert.True(asked);
+                Assert.Null(Sent());
+                Assert.Equal(new[] { "a.pdf" }, Names(mail));
+            }
+        }
+
+        [Fact]
+        public void FailedSendPutsTheDocumentsBack()
+        {
+            using (new Server())
+            {
+                var mail = Draft();
+                MailItem.MailFolder = Path.Combine(Server.Temp(), "mail.json");
+                File.WriteAllText(MailItem.MailFolder, "");
+                var messages = Send(mail, () => false, "radioButtonPortal");
+                Assert.NotEmpty(messages);
+                System.Threading.SpinWait.SpinUntil(() => mail.Attachments.Count == 3, 5000);
+                Assert.Equal(new[] { "a.pdf", "b.docx", "logo.png" }, Names(mail));
             }
         }
     }

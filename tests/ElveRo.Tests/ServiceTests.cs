@@ -67,8 +67,7 @@ namespace ElveRo.Tests
         {
             using (var server = new Server())
             {
-                var portalApi = new PortalApi();
-                portalApi.Configuration.AddDefaultHeader("Authorization", "Bearer " + Properties.Settings.Default.AccessToken);
+                var portalApi = Api<PortalApi>();
                 foreach (var email in new[] { "bob@example.com", "carol@example.com" })
                 {
                     using (var file = File.OpenRead(typeof(ServiceTests).Assembly.Location))
