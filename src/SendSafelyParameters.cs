@@ -35,11 +35,28 @@ namespace ElveRo
 
 		private void SendSafelyParameters_Load(object sender, EventArgs e)
 		{
+			this.treeViewFolders.BeginUpdate();
 			Helper.LoadEvveTixFolders(this.treeViewFolders, null, Properties.Settings.Default.AccessToken);
+			this.treeViewFolders.EndUpdate();
+		}
+
+		/// <summary>
+		/// The tree is redrawn once the node has opened or closed, not scrolled while it does: Mono
+		/// hangs scrolling a window in a dialog shown from a background thread.
+		/// </summary>
+		private void treeViewFolders_BeginUpdate(object sender, TreeViewCancelEventArgs e)
+		{
+			this.treeViewFolders.BeginUpdate();
+		}
+
+		private void treeViewFolders_EndUpdate(object sender, TreeViewEventArgs e)
+		{
+			this.treeViewFolders.EndUpdate();
 		}
 
 		private void treeViewFolders_BeforeExpand(object sender, TreeViewCancelEventArgs e)
 		{
+			this.treeViewFolders.BeginUpdate();
 			Helper.LoadEvveTixFolders(this.treeViewFolders, e.Node, Properties.Settings.Default.AccessToken);
 		}
 
@@ -152,6 +169,9 @@ namespace ElveRo
 			this.treeViewFolders.Size = new Size(352, 220);
 			this.treeViewFolders.TabIndex = 7;
 			this.treeViewFolders.BeforeExpand += new TreeViewCancelEventHandler(this.treeViewFolders_BeforeExpand);
+			this.treeViewFolders.AfterExpand += new TreeViewEventHandler(this.treeViewFolders_EndUpdate);
+			this.treeViewFolders.BeforeCollapse += new TreeViewCancelEventHandler(this.treeViewFolders_BeginUpdate);
+			this.treeViewFolders.AfterCollapse += new TreeViewEventHandler(this.treeViewFolders_EndUpdate);
 			// 
 			// buttonOK
 			// 

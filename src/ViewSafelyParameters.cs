@@ -36,11 +36,28 @@ namespace ElveRo
 			this.radioButtonEndToEnd.Checked = this.EndToEndEnabled;
 			this.radioButtonDecrypt.Checked = this.DecryptEnabled;
 			this.radioButtonFileIn.Checked = !this.EndToEndEnabled && !this.DecryptEnabled;
+			this.treeViewFolders.BeginUpdate();
 			Helper.LoadEvveTixFolders(this.treeViewFolders, null, Properties.Settings.Default.AccessToken, this.SenderEmail);
+			this.treeViewFolders.EndUpdate();
+		}
+
+		/// <summary>
+		/// The tree is redrawn once the node has opened or closed, not scrolled while it does: Mono
+		/// hangs scrolling a window in a dialog shown from a background thread.
+		/// </summary>
+		private void treeViewFolders_BeginUpdate(object sender, TreeViewCancelEventArgs e)
+		{
+			this.treeViewFolders.BeginUpdate();
+		}
+
+		private void treeViewFolders_EndUpdate(object sender, TreeViewEventArgs e)
+		{
+			this.treeViewFolders.EndUpdate();
 		}
 
 		private void treeViewFolders_BeforeExpand(object sender, TreeViewCancelEventArgs e)
 		{
+			this.treeViewFolders.BeginUpdate();
 			Helper.LoadEvveTixFolders(this.treeViewFolders, e.Node, Properties.Settings.Default.AccessToken, this.SenderEmail);
 		}
 
@@ -99,6 +116,9 @@ namespace ElveRo
 			this.treeViewFolders.Size = new Size(352, 220);
 			this.treeViewFolders.TabIndex = 3;
 			this.treeViewFolders.BeforeExpand += new TreeViewCancelEventHandler(this.treeViewFolders_BeforeExpand);
+			this.treeViewFolders.AfterExpand += new TreeViewEventHandler(this.treeViewFolders_EndUpdate);
+			this.treeViewFolders.BeforeCollapse += new TreeViewCancelEventHandler(this.treeViewFolders_BeginUpdate);
+			this.treeViewFolders.AfterCollapse += new TreeViewEventHandler(this.treeViewFolders_EndUpdate);
 			// 
 			// buttonOK
 			// 

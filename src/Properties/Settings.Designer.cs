@@ -38,12 +38,11 @@ namespace ElveRo.Properties
             set { this["PublicPgpKey"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("http://localhost:5080/")]
         public string BaseAddress
         {
             get { return ((string)(this["BaseAddress"])); }
-            set { this["BaseAddress"] = value; }
         }
     }
 }

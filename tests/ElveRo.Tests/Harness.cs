@@ -41,7 +41,7 @@ namespace ElveRo.Tests
             var dll = Path.Combine(Harness.RepoRoot, "stubs", "Server", "bin", "Debug", "net10.0", "Server.dll");
             this.process = Process.Start(new ProcessStartInfo("dotnet", $"\"{dll}\" --urls {url} --root \"{this.Root}\"") { UseShellExecute = false, RedirectStandardOutput = true });
             this.process.BeginOutputReadLine();
-            Properties.Settings.Default.BaseAddress = url;
+            Properties.Settings.Default["BaseAddress"] = url;
             Properties.Settings.Default.AccessToken = "";
             for (int i = 0; i < 100 && !ThisAddIn.CheckAccessToken(); i++) Thread.Sleep(200);
             Assert.True(ThisAddIn.CheckAccessToken());
