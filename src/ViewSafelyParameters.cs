@@ -42,8 +42,9 @@ namespace ElveRo
 		}
 
 		/// <summary>
-		/// The tree is redrawn once the node has opened or closed, not scrolled while it does: Mono
-		/// hangs scrolling a window in a dialog shown from a background thread.
+		/// The tree is redrawn once the node has opened or closed and its rows have moved, not scrolled
+		/// while it does: Mono hangs or leaves stale rows scrolling a window in a dialog shown from a
+		/// background thread.
 		/// </summary>
 		private void treeViewFolders_BeginUpdate(object sender, TreeViewCancelEventArgs e)
 		{
@@ -52,7 +53,7 @@ namespace ElveRo
 
 		private void treeViewFolders_EndUpdate(object sender, TreeViewEventArgs e)
 		{
-			this.treeViewFolders.EndUpdate();
+			this.BeginInvoke(new MethodInvoker(this.treeViewFolders.EndUpdate));
 		}
 
 		private void treeViewFolders_BeforeExpand(object sender, TreeViewCancelEventArgs e)
