@@ -237,6 +237,21 @@ namespace ElveRo
         /// </summary>
         /// <param name="fileName">File name</param>
         /// <returns>Is image type</returns>
+        /// <summary>
+        /// Pauses the tree's redraw while a node opens or closes, and ends the pause once its rows
+        /// have moved: Mono hangs or leaves stale rows scrolling a window in a dialog shown from a
+        /// background thread. Wired before the dialog's BeforeExpand, so the pause covers its loading.
+        /// </summary>
+        internal static void RedrawTreeAfterNodeMoves(TreeView treeView)
+        {
+            TreeViewCancelEventHandler beginUpdate = (s, e) => treeView.BeginUpdate();
+            TreeViewEventHandler endUpdate = (s, e) => treeView.BeginInvoke(new MethodInvoker(treeView.EndUpdate));
+            treeView.BeforeExpand += beginUpdate;
+            treeView.BeforeCollapse += beginUpdate;
+            treeView.AfterExpand += endUpdate;
+            treeView.AfterCollapse += endUpdate;
+        }
+
         public static bool IsImage(string fileName)
         {
             // Only the extension is checked through the MIME map; unknown extensions map to a

@@ -40,24 +40,8 @@ namespace ElveRo
 			this.treeViewFolders.EndUpdate();
 		}
 
-		/// <summary>
-		/// The tree is redrawn once the node has opened or closed and its rows have moved, not scrolled
-		/// while it does: Mono hangs or leaves stale rows scrolling a window in a dialog shown from a
-		/// background thread.
-		/// </summary>
-		private void treeViewFolders_BeginUpdate(object sender, TreeViewCancelEventArgs e)
-		{
-			this.treeViewFolders.BeginUpdate();
-		}
-
-		private void treeViewFolders_EndUpdate(object sender, TreeViewEventArgs e)
-		{
-			this.BeginInvoke(new MethodInvoker(this.treeViewFolders.EndUpdate));
-		}
-
 		private void treeViewFolders_BeforeExpand(object sender, TreeViewCancelEventArgs e)
 		{
-			this.treeViewFolders.BeginUpdate();
 			Helper.LoadEvveTixFolders(this.treeViewFolders, e.Node, Properties.Settings.Default.AccessToken);
 		}
 
@@ -169,10 +153,8 @@ namespace ElveRo
 			this.treeViewFolders.Name = "treeViewFolders";
 			this.treeViewFolders.Size = new Size(352, 220);
 			this.treeViewFolders.TabIndex = 7;
+			Helper.RedrawTreeAfterNodeMoves(this.treeViewFolders);
 			this.treeViewFolders.BeforeExpand += new TreeViewCancelEventHandler(this.treeViewFolders_BeforeExpand);
-			this.treeViewFolders.AfterExpand += new TreeViewEventHandler(this.treeViewFolders_EndUpdate);
-			this.treeViewFolders.BeforeCollapse += new TreeViewCancelEventHandler(this.treeViewFolders_BeginUpdate);
-			this.treeViewFolders.AfterCollapse += new TreeViewEventHandler(this.treeViewFolders_EndUpdate);
 			// 
 			// buttonOK
 			// 
