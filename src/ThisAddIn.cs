@@ -1,7 +1,7 @@
 using System;
 using Microsoft.Office.Tools.Ribbon;
+using IO.Swagger.Client;
 using Newtonsoft.Json.Linq;
-using RestSharp;
 
 namespace ElveRo
 {
@@ -29,7 +29,7 @@ namespace ElveRo
         {
             if (string.IsNullOrEmpty(Properties.Settings.Default.AccessToken))
             {
-                var response = new RestClient(Properties.Settings.Default.BaseAddress).Execute(new RestRequest("oauth/token", Method.POST));
+                var response = new ApiClient(new Configuration()).Post("oauth/token");
                 if ((int)response.StatusCode == HHTTP_SUCCESS_CODE)
                 {
                     Properties.Settings.Default.AccessToken = (string)JObject.Parse(response.Content)["access_token"];
