@@ -129,16 +129,31 @@ namespace ElveRo.Tests
         }
 
         private static Control ui;
+        private static Workers workers;
+
+        /// <summary>The UI thread's context, counting the add-in's BackgroundWorkers that have not ended.</summary>
+        private sealed class Workers : SynchronizationContext
+        {
+            private readonly SynchronizationContext inner;
+            public int Running;
+
+            public Workers(SynchronizationContext inner) { this.inner = inner; }
+            public override void Post(SendOrPostCallback d, object state) { this.inner.Post(d, state); }
+            public override void Send(SendOrPostCallback d, object state) { this.inner.Send(d, state); }
+            public override void OperationStarted() { Interlocked.Increment(ref this.Running); }
+            public override void OperationCompleted() { Interlocked.Decrement(ref this.Running); }
+        }
 
         /// <summary>Runs start on the one UI thread of the tests (Mono's timers fail on a second
-        /// one), until done(), a message box or a minute has passed. Each dialog is handed to answer
+        /// one), until done() or a message box, and the add-in's workers have ended (two threads
+        /// making windows at once crash Mono), or a minute has passed. Each dialog is handed to answer
         /// once; message boxes are closed and their texts returned, as are the errors of answer. What start throws is thrown again.</summary>
         public static List<string> Run(System.Action start, Func<bool> done, Action<Form> answer)
         {
             if (ui == null)
             {
                 var ready = new ManualResetEvent(false);
-                var thread = new Thread(() => { ui = new Control(); ui.CreateControl(); ready.Set(); Application.Run(); }) { IsBackground = true };
+                var thread = new Thread(() => { ui = new Control(); ui.CreateControl(); SynchronizationContext.SetSynchronizationContext(workers = new Workers(SynchronizationContext.Current)); ready.Set(); Application.Run(); }) { IsBackground = true };
                 thread.SetApartmentState(ApartmentState.STA);
                 thread.Start();
                 ready.WaitOne();
@@ -154,6 +169,7 @@ namespace ElveRo.Tests
                 starter.Tick += (s, e) => { starter.Stop(); try { start(); } catch (Exception ex) { error = ex; } };
                 starter.Start();
                 var timer = new System.Windows.Forms.Timer { Interval = 200 };
+                var quiet = 0;
                 timer.Tick += (s, e) =>
                 {
                     foreach (var form in Application.OpenForms.Cast<Form>().ToList())
@@ -168,7 +184,12 @@ namespace ElveRo.Tests
                             }));
                         }
                     }
-                    if (error != null || messages.Count > 0 || done() || DateTime.Now > deadline) { timer.Stop(); finished.Set(); }
+                    // Two quiet ticks in a row: a worker's completion, posted as it ends, has run.
+                    bool over;
+                    try { over = error != null || messages.Count > 0 || done(); }
+                    catch (Exception) { over = false; } // done() looked while the stand-in was writing the mail
+                    quiet = over && workers.Running == 0 ? quiet + 1 : 0;
+                    if (quiet == 2 || DateTime.Now > deadline) { timer.Stop(); finished.Set(); }
                 };
                 timer.Start();
             }));

@@ -140,7 +140,6 @@ namespace ElveRo.Tests
                 File.WriteAllText(MailItem.MailFolder, "");
                 var messages = Send(mail, () => false, "radioButtonPortal");
                 Assert.NotEmpty(messages);
-                System.Threading.SpinWait.SpinUntil(() => mail.Attachments.Count == 3, 5000);
                 Assert.Equal(new[] { "a.pdf", "b.docx", "logo.png" }, Names(mail));
             }
         }
