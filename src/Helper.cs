@@ -233,11 +233,6 @@ namespace ElveRo
         }
 
         /// <summary>
-        /// Check if some file is image type
-        /// </summary>
-        /// <param name="fileName">File name</param>
-        /// <returns>Is image type</returns>
-        /// <summary>
         /// Pauses the tree's redraw while a node opens or closes, and ends the pause once its rows
         /// have moved: Mono hangs or leaves stale rows scrolling a window in a dialog shown from a
         /// background thread. Wired before the dialog's BeforeExpand, so the pause covers its loading.
@@ -252,6 +247,11 @@ namespace ElveRo
             treeView.AfterCollapse += endUpdate;
         }
 
+        /// <summary>
+        /// Check if some file is image type
+        /// </summary>
+        /// <param name="fileName">File name</param>
+        /// <returns>Is image type</returns>
         public static bool IsImage(string fileName)
         {
             // Only the extension is checked through the MIME map; unknown extensions map to a
