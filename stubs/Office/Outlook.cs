@@ -130,6 +130,7 @@ namespace Microsoft.Office.Interop.Outlook
         public string SenderEmailType { get { return "SMTP"; } }
         public string SenderEmailAddress { get { return this.Sender?.Address; } }
         public Account SendUsingAccount { get; set; }
+        public bool Sent { get; private set; }
 
         public Recipients Recipients
         {
@@ -151,6 +152,7 @@ namespace Microsoft.Office.Interop.Outlook
         public void Send()
         {
             this.Write(Path.Combine(MailFolder, System.DateTime.Now.ToString("yyyyMMdd-HHmmss-fff")));
+            this.Sent = true;
         }
 
         private void Write(string folder)

@@ -76,14 +76,24 @@ namespace StandInOutlook
         public static void Show(Form form)
         {
             open++;
-            form.FormClosed += (s, e) => { if (--open == 0) System.Windows.Forms.Application.ExitThread(); };
+            form.FormClosed += (s, e) =>
+            {
+                if (--open > 0)
+                    return;
+                // Ends once the add-in's own windows (a Wait window after a send) have closed as well.
+                var timer = new Timer { Interval = 100, Enabled = true };
+                timer.Tick += (t, a) => { if (System.Windows.Forms.Application.OpenForms.Count == 0) System.Windows.Forms.Application.ExitThread(); };
+            };
             form.Show();
         }
 
-        // The buttons of the ribbons of a window type; raises their Load when the first such window opens.
+        // The buttons of the ribbons of a window type, and raises their Load: as in Outlook, the Explorer
+        // keeps one instance of its ribbons, and each compose or read window gets instances of its own.
         public static RibbonButton[] Ribbon(string type)
         {
             var rs = ribbons.Where(r => r.RibbonType == "Microsoft.Outlook." + type).ToArray();
+            if (type != "Explorer")
+                rs = rs.Select(r => (RibbonBase)Activator.CreateInstance(r.GetType(), true)).ToArray();
             foreach (var r in rs.Where(loaded.Add))
                 Try(r.PerformLoad);
             return rs.SelectMany(r => r.Buttons).ToArray();
@@ -200,6 +210,12 @@ namespace StandInOutlook
             var timer = new Timer { Interval = 300, Enabled = true };
             timer.Tick += (s, e) =>
             {
+                // Outlook closes a compose window once its mail has been sent.
+                if (compose && mail.Sent)
+                {
+                    Close();
+                    return;
+                }
                 foreach (Control b in strip.Controls)
                     if (b.Tag is RibbonButton rb)
                         b.Text = rb.Label;
