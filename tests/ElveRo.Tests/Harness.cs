@@ -152,6 +152,9 @@ namespace ElveRo.Tests
         {
             if (ui == null)
             {
+                // Without an input method: Mono creates one per window outside its X lock, which crashed
+                // while a worker's dialog and the UI thread met in X at once.
+                Environment.SetEnvironmentVariable("MONO_WINFORMS_XIM_STYLE", "disabled");
                 var ready = new ManualResetEvent(false);
                 var thread = new Thread(() => { ui = new Control(); ui.CreateControl(); SynchronizationContext.SetSynchronizationContext(workers = new Workers(SynchronizationContext.Current)); ready.Set(); Application.Run(); }) { IsBackground = true };
                 thread.SetApartmentState(ApartmentState.STA);
