@@ -131,7 +131,8 @@ namespace ElveRo.Tests
         private static Control ui;
         private static Workers workers;
 
-        /// <summary>The UI thread's context, counting the add-in's BackgroundWorkers that have not ended.</summary>
+        /// <summary>The UI thread's context, counting the add-in's BackgroundWorkers that have not ended; kept
+        /// by turning off AutoInstall, since each new Control would put Mono's own context in its place.</summary>
         private sealed class Workers : SynchronizationContext
         {
             private readonly SynchronizationContext inner;
@@ -156,7 +157,7 @@ namespace ElveRo.Tests
                 // while a worker's dialog and the UI thread met in X at once.
                 Environment.SetEnvironmentVariable("MONO_WINFORMS_XIM_STYLE", "disabled");
                 var ready = new ManualResetEvent(false);
-                var thread = new Thread(() => { ui = new Control(); ui.CreateControl(); SynchronizationContext.SetSynchronizationContext(workers = new Workers(SynchronizationContext.Current)); ready.Set(); Application.Run(); }) { IsBackground = true };
+                var thread = new Thread(() => { ui = new Control(); ui.CreateControl(); SynchronizationContext.SetSynchronizationContext(workers = new Workers(SynchronizationContext.Current)); WindowsFormsSynchronizationContext.AutoInstall = false; ready.Set(); Application.Run(); }) { IsBackground = true };
                 thread.SetApartmentState(ApartmentState.STA);
                 thread.Start();
                 ready.WaitOne();
