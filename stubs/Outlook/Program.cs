@@ -20,7 +20,6 @@ namespace StandInOutlook
         public static string Me = "me@localhost";
         public static readonly Application App = new Application();
         static RibbonBase[] ribbons = new RibbonBase[0];
-        static readonly HashSet<RibbonBase> loaded = new HashSet<RibbonBase>();
         static int open;
 
         [STAThread]
@@ -87,14 +86,14 @@ namespace StandInOutlook
             form.Show();
         }
 
-        // The buttons of the ribbons of a window type, and raises their Load: as in Outlook, the Explorer
-        // keeps one instance of its ribbons, and each compose or read window gets instances of its own.
+        // The buttons of the ribbons of a window type, and raises their Load as the window opens: as in
+        // Outlook, the one Explorer has the add-in's instances, and each compose or read window its own.
         public static RibbonButton[] Ribbon(string type)
         {
             var rs = ribbons.Where(r => r.RibbonType == "Microsoft.Outlook." + type).ToArray();
             if (type != "Explorer")
                 rs = rs.Select(r => (RibbonBase)Activator.CreateInstance(r.GetType(), true)).ToArray();
-            foreach (var r in rs.Where(loaded.Add))
+            foreach (var r in rs)
                 Try(r.PerformLoad);
             return rs.SelectMany(r => r.Buttons).ToArray();
         }
