@@ -33,7 +33,7 @@ namespace ElveRo
                 {
                     if (!Helper.IsImage(oEmail.Attachments[i].FileName))
                     {
-                        var filePath = dir + oEmail.Attachments[i].FileName;
+                        var filePath = dir + Path.GetFileName(oEmail.Attachments[i].FileName);
                         oEmail.Attachments[i].SaveAsFile(filePath + ".encrypted");
                         using (Stream inputStream = File.OpenRead(filePath + ".encrypted"))
                         using (Stream outputStream = File.Create(filePath))

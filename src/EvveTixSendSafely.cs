@@ -157,7 +157,7 @@ namespace ElveRo
 
                         processed_attachments_count++;
 
-                        string filepath = System.IO.Path.GetTempPath() + guid + "\\" + oEmail.Attachments[i].FileName;
+                        string filepath = System.IO.Path.GetTempPath() + guid + "\\" + System.IO.Path.GetFileName(oEmail.Attachments[i].FileName);
 
                         oEmail.Attachments[i].SaveAsFile(filepath);
                         // Collected for Crypt, which sends every saved file, and for EndToEnd,
@@ -180,6 +180,8 @@ namespace ElveRo
                                     //for multiple recipients we duplicate one email into several emails for all recipients:
                                     foreach (EmailData recipient in recipients)
                                     {
+                                        // Each recipient's upload reads the saved copy from its start.
+                                        currentFile.Position = 0;
 
                                         // One portal upload per recipient, each returning its own
                                         // URL. The break only leaves this recipient loop; the

@@ -115,9 +115,19 @@ namespace ElveRo
 			Properties.Settings.Default.PublicPgpKey = pair.PublicKeyRing;
 			Properties.Settings.Default.Save();
 
-			// The pair is saved before publishing, so if publishing throws, the keys stay stored
-			// locally and the refresh below does not run.
-			this.AddPublicPgpKeyToWebSite();
+			// The pair is saved before publishing; if publishing fails, the unpublished pair is
+			// cleared again, so Generate stays open for another try.
+			try
+			{
+				this.AddPublicPgpKeyToWebSite();
+			}
+			catch (Exception ex)
+			{
+				Properties.Settings.Default.PrivatePgpKey = "";
+				Properties.Settings.Default.PublicPgpKey = "";
+				Properties.Settings.Default.Save();
+				MessageBox.Show(ex.Message, "EvveTix alert");
+			}
 
 			this.RefreshTokenAndPgpLabel();
 		}

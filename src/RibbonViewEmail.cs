@@ -16,8 +16,8 @@ namespace ElveRo
             {
                 if (oApplication.Inspectors.Count > 0)
                 {
-                    // Outlook COM collections are 1-based, so index 1 is the first open inspector.
-                    var mail = oApplication.Inspectors[1];
+                    // The read window that this ribbon belongs to.
+                    var mail = (Microsoft.Office.Interop.Outlook.Inspector)this.Context;
                     var oEmail = (Microsoft.Office.Interop.Outlook.MailItem)mail.CurrentItem;
                     // The cast above throws if the inspector holds something other than a
                     // MailItem; the empty catch then leaves the designer label " " in place. These
@@ -55,6 +55,7 @@ namespace ElveRo
                 else
                 {
                     Wait dlgWait = new Wait();
+                    var randomDir = "";
                     BackgroundWorker worker = new BackgroundWorker();
                     worker.WorkerReportsProgress = true;
                     worker.DoWork += (s, e) =>
@@ -89,7 +90,7 @@ namespace ElveRo
                             {
                                 // Each click gets its own GUID folder under the temp path, and
                                 // attachments are saved there under their own file names.
-                                var randomDir = Guid.NewGuid().ToString();
+                                randomDir = Guid.NewGuid().ToString();
                                 try
                                 {
                                     System.IO.Directory.CreateDirectory(Path.GetTempPath() + randomDir + "\\");
@@ -116,7 +117,7 @@ namespace ElveRo
                                         // are 20, 41, 62 and 83.
                                         worker.ReportProgress(20 + 85 * x / notImageAttachmentsCount, String.Format("Processing document no. {0}", x + 1));
                                         x++;
-                                        var filePath = Path.GetTempPath() + randomDir + "\\" + oEmail.Attachments[i].FileName;
+                                        var filePath = Path.GetTempPath() + randomDir + "\\" + Path.GetFileName(oEmail.Attachments[i].FileName);
                                         oEmail.Attachments[i].SaveAsFile(filePath);
                                         using (var fs = new FileStream(filePath, FileMode.Open))
                                         {
@@ -171,6 +172,17 @@ namespace ElveRo
                         }
                         // Close runs after every outcome: success, cancellation or error.
                         dlgWait.Close();
+
+                        // Removes this click's temporary folder; a failed delete is ignored so it
+                        // cannot hide the result.
+                        if (!string.IsNullOrEmpty(randomDir))
+                        {
+                            try
+                            {
+                                Directory.Delete(Path.GetTempPath() + randomDir + "\\", true);
+                            }
+                            catch (Exception) { }
+                        }
                     };
                     worker.RunWorkerAsync(null);
                 }

@@ -107,6 +107,8 @@ namespace Microsoft.Office.Tools.Ribbon
         }
 
         public RibbonFactory Factory { get; }
+        /// <summary>The window (Inspector or Explorer) that the ribbon belongs to.</summary>
+        public object Context { get; set; }
         public string Name { get; set; }
         public string RibbonType { get; set; }
         public List<RibbonTab> Tabs { get; } = new List<RibbonTab>();

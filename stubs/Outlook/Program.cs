@@ -86,15 +86,19 @@ namespace StandInOutlook
             form.Show();
         }
 
-        // The buttons of the ribbons of a window type, and raises their Load as the window opens: as in
-        // Outlook, the one Explorer has the add-in's instances, and each compose or read window its own.
-        public static RibbonButton[] Ribbon(string type)
+        // The buttons of the ribbons of a window type, whose Context is the window and whose Load is raised
+        // as it opens: as in Outlook, the one Explorer has the add-in's instances, and each compose or read
+        // window its own.
+        public static RibbonButton[] Ribbon(string type, object window)
         {
             var rs = ribbons.Where(r => r.RibbonType == "Microsoft.Outlook." + type).ToArray();
             if (type != "Explorer")
                 rs = rs.Select(r => (RibbonBase)Activator.CreateInstance(r.GetType(), true)).ToArray();
             foreach (var r in rs)
+            {
+                r.Context = window;
                 Try(r.PerformLoad);
+            }
             return rs.SelectMany(r => r.Buttons).ToArray();
         }
 
@@ -124,7 +128,7 @@ namespace StandInOutlook
             };
             list.ItemActivate += (s, e) => Open();
             var file = new ToolStripMenuItem("File");
-            foreach (var rb in Program.Ribbon("Explorer"))
+            foreach (var rb in Program.Ribbon("Explorer", explorer))
                 file.DropDownItems.Add(rb.Label, null, (s, e) => Program.Try(() => rb.PerformClick(explorer))).Tag = rb;
             file.DropDownOpening += (s, e) =>
             {
@@ -201,7 +205,7 @@ namespace StandInOutlook
             var strip = new FlowLayoutPanel { Dock = DockStyle.Top, AutoSize = true };
             if (compose)
                 strip.Controls.Add(NewButton("Attach file...", Attach, null));
-            foreach (var rb in Program.Ribbon(compose ? "Mail.Compose" : "Mail.Read"))
+            foreach (var rb in Program.Ribbon(compose ? "Mail.Compose" : "Mail.Read", inspector))
                 strip.Controls.Add(NewButton(rb.Label, () => { Push(); Program.Try(() => rb.PerformClick(inspector)); }, rb));
             Controls.Add(grid);
             Controls.Add(strip);

@@ -38,7 +38,8 @@ namespace ElveRo.Tests
             var ribbon = Ribbon<RibbonViewEmail>();
             var inspectors = Globals.ThisAddIn.Application.Inspectors.Items;
             inspectors.Clear();
-            inspectors.Add(new Inspector(new MailItem { Subject = subject, Body = body }));
+            ribbon.Context = new Inspector(new MailItem { Subject = subject, Body = body });
+            inspectors.Add((Inspector)ribbon.Context);
             ribbon.PerformLoad();
             Assert.Equal(label, ribbon.buttonView.Label);
         }

@@ -60,6 +60,21 @@ namespace ElveRo.Tests
                 var published = Api<EmailApi>().EmailEncryptionEndToEndPublicKeyGetPostWithHttpInfo("carol@example.com").Data.PublicKey;
                 Assert.Equal(shown, published);
             }
+
+            // With the service gone, the pair is not published: the error is shown and Generate stays open.
+            Properties.Settings.Default.PrivatePgpKey = Properties.Settings.Default.PublicPgpKey = "";
+            bool? enabled = null;
+            var messages = Run(() => Ribbon<RibbonEvveTixOptions>().Options.PerformClick(new Explorer()), () => enabled != null, form =>
+            {
+                Control<TextBox>(form, "textBoxPgpIdentity").Text = "carol@example.com";
+                Control<TextBox>(form, "textBoxPgpPassword").Text = "carol-pass";
+                Click(form, "buttonGeneratePgpKeys");
+                enabled = Control<Button>(form, "buttonGeneratePgpKeys").Enabled;
+                form.Close();
+            });
+            Assert.Equal(new[] { "Can't set public key." }, messages);
+            Assert.True(enabled);
+            Assert.Equal("", Properties.Settings.Default.PrivatePgpKey);
         }
 
         [Fact]
@@ -102,8 +117,12 @@ namespace ElveRo.Tests
             using (var server = new Server("Docs/", "Other/"))
             {
                 Harness.Draft("bob@example.com", "Contract", "Please read", "a.pdf", "b.docx", "logo.png").Send();
-                Read(Sent(), () => File.Exists(Path.Combine(server.Root, "Docs", "b.docx")), "radioButtonFileIn", "Docs");
-                Assert.Equal(new[] { "a.pdf", "b.docx" }, Directory.GetFiles(Path.Combine(server.Root, "Docs")).Select(Path.GetFileName).OrderBy(n => n));
+                var mail = Sent();
+                // A received attachment's name can carry the sender's folder.
+                mail.Attachments.Items.Add(new Attachment("scans/c.pdf", Encoding.UTF8.GetBytes("content of c.pdf")));
+                var messages = Read(mail, () => File.Exists(Path.Combine(server.Root, "Docs", "c.pdf")), "radioButtonFileIn", "Docs");
+                Assert.Empty(messages);
+                Assert.Equal(new[] { "a.pdf", "b.docx", "c.pdf" }, Directory.GetFiles(Path.Combine(server.Root, "Docs")).Select(Path.GetFileName).OrderBy(n => n));
             }
         }
 
