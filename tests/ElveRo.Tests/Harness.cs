@@ -157,7 +157,10 @@ namespace ElveRo.Tests
                 // while a worker's dialog and the UI thread met in X at once.
                 Environment.SetEnvironmentVariable("MONO_WINFORMS_XIM_STYLE", "disabled");
                 var ready = new ManualResetEvent(false);
-                var thread = new Thread(() => { ui = new Control(); ui.CreateControl(); SynchronizationContext.SetSynchronizationContext(workers = new Workers(SynchronizationContext.Current)); WindowsFormsSynchronizationContext.AutoInstall = false; ready.Set(); Application.Run(); }) { IsBackground = true };
+                // The pointer goes to the screen's corner, where no window opens: Mono has one mouse-hover
+                // timer for all threads, and a worker's dialog opening under the pointer stopped it in the
+                // UI thread's timer list while that thread read the list, which crashed the test host.
+                var thread = new Thread(() => { ui = new Control(); ui.CreateControl(); SynchronizationContext.SetSynchronizationContext(workers = new Workers(SynchronizationContext.Current)); WindowsFormsSynchronizationContext.AutoInstall = false; Cursor.Position = new System.Drawing.Point(Screen.PrimaryScreen.Bounds.Right - 1, Screen.PrimaryScreen.Bounds.Bottom - 1); ready.Set(); Application.Run(); }) { IsBackground = true };
                 thread.SetApartmentState(ApartmentState.STA);
                 thread.Start();
                 ready.WaitOne();
