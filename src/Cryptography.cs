@@ -73,7 +73,7 @@ namespace ElveRo
             var response = emailApi.EmailEncryptionReceivePostWithHttpInfo(emailUrl);
             if (response.Data == null)
                 throw new Exception($"Oops! Something went wrong on EvveTix web site. Response.StatusCode = {response.StatusCode}.\nWe made a note of it and someone will look into this issue shortly.\nIf the problem persists, please restart Outlook or contact EvveTix at support@vendor.example.");
-            if (response.StatusCode != ThisAddIn.HHTTP_SUCCESS_CODE || response.Data.Success == false)
+            if (response.StatusCode != ThisAddIn.HTTP_SUCCESS_CODE || response.Data.Success == false)
                 throw new Exception($"Can't perform operation because of error.\nResponse.ErrorCode = {response.Data.ErrorCode}.\nResponse.ErrorMessage = {response.Data.ErrorMessage}.");
 
             var dir = Path.GetTempPath() + Guid.NewGuid().ToString() + "\\";

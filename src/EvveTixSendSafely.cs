@@ -96,7 +96,7 @@ namespace ElveRo
                     EmailApi emailApi = new EmailApi();
                     emailApi.Configuration.AddDefaultHeader("Authorization", "Bearer " + accessToken);
                     var response = emailApi.FileDownloadPostWithHttpInfo(oSendSafelyParameters.AttachFileId);
-                    if (response.StatusCode != ThisAddIn.HHTTP_SUCCESS_CODE)
+                    if (response.StatusCode != ThisAddIn.HTTP_SUCCESS_CODE)
                     {
                         MessageBox.Show($"Oops! Something went wrong on EvveTix web site. Response.StatusCode = {response.StatusCode}.\nWe made a note of it and someone will look into this issue shortly.\nIf the problem persists, please restart Outlook or contact EvveTix at support@securefiles.example. Sending was canceled", "EvveTix alert");
                         throw new Exception($"Oops! Something went wrong on EvveTix web site. Response.StatusCode = {response.StatusCode}.\nWe made a note of it and someone will look into this issue shortly.\nIf the problem persists, please restart Outlook or contact EvveTix at support@securefiles.example. Sending was canceled");
@@ -128,7 +128,7 @@ namespace ElveRo
 
                 List<string> urls = new List<string>();
                 List<string> attachments_filepaths = new List<string>(); //for sending one email for all recipients
-                int response_status_code = ThisAddIn.HHTTP_SUCCESS_CODE;
+                int response_status_code = ThisAddIn.HTTP_SUCCESS_CODE;
 
                 // Used as the progress denominator. Crypt counts every attachment; the other
                 // actions skip images, which matches the filter in the loop below. When it is zero
@@ -189,7 +189,7 @@ namespace ElveRo
                                         // using block.
                                         var pResponse = preport.PortalsSendfilePostWithHttpInfo(recipient.email_address, currentFile, null, null, null, oEmail.Body, null);
                                         response_status_code = pResponse.StatusCode;
-                                        if (response_status_code != ThisAddIn.HHTTP_SUCCESS_CODE)
+                                        if (response_status_code != ThisAddIn.HTTP_SUCCESS_CODE)
                                             break;
                                         urls.Add(pResponse.Data.Url);
                                         if (pResponse.Data.Success != null && !(bool)pResponse.Data.Success)
@@ -226,7 +226,7 @@ namespace ElveRo
                             }
                             // Stops processing further attachments after a failed upload. The
                             // status is reported by the check after the Crypt block.
-                            if (response_status_code != ThisAddIn.HHTTP_SUCCESS_CODE)
+                            if (response_status_code != ThisAddIn.HTTP_SUCCESS_CODE)
                                 break;
 
                         }
@@ -271,10 +271,10 @@ namespace ElveRo
 
                 // Only the last recorded status is tested. Earlier per-recipient or per-document
                 // failures that broke a loop still leave that failing code here.
-                if (response_status_code != ThisAddIn.HHTTP_SUCCESS_CODE)
+                if (response_status_code != ThisAddIn.HTTP_SUCCESS_CODE)
                     throw new Exception($"Oops! Something went wrong on EvveTix web site. Response.StatusCode = {response_status_code}.\nWe made a note of it and someone will look into this issue shortly.\nIf the problem persists, please restart Outlook or contact EvveTix at support@securefiles.example. Sending of this message has been cancelled.");
 
-                if (response_status_code == ThisAddIn.HHTTP_SUCCESS_CODE)
+                if (response_status_code == ThisAddIn.HTTP_SUCCESS_CODE)
                 {
                     if (oSendSafelyParameters.action == EvveTixAction.FileIn)
                     {
@@ -548,7 +548,7 @@ namespace ElveRo
             var pgpKeyRes = emailApi.EmailEncryptionEndToEndPublicKeyGetPostWithHttpInfo(email);
             // Both a non-success HTTP status and Success == false give the same "key not found"
             // message.
-            if (pgpKeyRes.StatusCode != ThisAddIn.HHTTP_SUCCESS_CODE)
+            if (pgpKeyRes.StatusCode != ThisAddIn.HTTP_SUCCESS_CODE)
             {
                 throw new Exception($"The public encryption key for {email} has not been found. Please tell the recipient to (1) install EvveTix Outlook plugin or Chrome extension for Gmail and (2) generate encryption keys in plugin settings.\nSending of this message has been cancelled.");
             }

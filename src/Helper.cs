@@ -17,7 +17,7 @@ namespace ElveRo
     /// </summary>
     public class Helper
     {
-        public static readonly int HHTTP_SUCCESS_CODE = 200;
+        public static readonly int HTTP_SUCCESS_CODE = 200;
 
         /// <summary>
         /// Stored in TreeNode.Tag; ItemType is 0 for the portal root and portals, 1 for folders and
@@ -109,7 +109,7 @@ namespace ElveRo
 
             // A non-200 status shows a dialog and then throws, so callers must handle the
             // exception.
-            if (result.StatusCode != HHTTP_SUCCESS_CODE)
+            if (result.StatusCode != HTTP_SUCCESS_CODE)
             {
                 MessageBox.Show(String.Format("Oops! Something went wrong on EvveTix web site. Response.StatusCode = {0}.\nWe made a note of it and someone will look into this issue shortly.\nIf the problem persists, please restart Outlook or contact EvveTix at support@vendor.example. Sending was canceled", result.StatusCode), "EvveTix alert");
                 throw new Exception(String.Format("Oops! Something went wrong on EvveTix web site. Response.StatusCode = {0}.\nWe made a note of it and someone will look into this issue shortly.\nIf the problem persists, please restart Outlook or contact EvveTix at support@vendor.example. Sending was canceled", result.StatusCode));
@@ -189,7 +189,7 @@ namespace ElveRo
                         {
                             var subResult = instance.ListingPostWithHttpInfo(new Body((int?)foldersArr.Id));
 
-                            if (subResult.StatusCode != HHTTP_SUCCESS_CODE)
+                            if (subResult.StatusCode != HTTP_SUCCESS_CODE)
                             {
                                 MessageBox.Show(String.Format("Oops! Something went wrong on EvveTix web site. Response.StatusCode = {0}.\nWe made a note of it and someone will look into this issue shortly.\nIf the problem persists, please restart Outlook or contact EvveTix at support@vendor.example. Sending was canceled", subResult.StatusCode), "EvveTix alert");
                                 throw new Exception(String.Format("Oops! Something went wrong on EvveTix web site. Response.StatusCode = {0}.\nWe made a note of it and someone will look into this issue shortly.\nIf the problem persists, please restart Outlook or contact EvveTix at support@vendor.example. Sending was canceled", subResult.StatusCode));

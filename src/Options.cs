@@ -138,7 +138,7 @@ namespace ElveRo
 			api.Configuration.AddDefaultHeader("Authorization", "Bearer " + Properties.Settings.Default.AccessToken);
 
 			var response = api.EmailEncryptionEndToEndPublicKeyReplacePostWithHttpInfo(Properties.Settings.Default.PublicPgpKey);
-			if (response.StatusCode != ThisAddIn.HHTTP_SUCCESS_CODE)
+			if (response.StatusCode != ThisAddIn.HTTP_SUCCESS_CODE)
 				throw new Exception("Can't set public key.");
 
 			// A missing Success flag counts as success; only an explicit false throws.

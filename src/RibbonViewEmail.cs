@@ -139,7 +139,7 @@ namespace ElveRo
                                             // A non-success status ends the whole DoWork quietly,
                                             // so later attachments are skipped and the completed
                                             // handler sees no error.
-                                            if (response.StatusCode != ThisAddIn.HHTTP_SUCCESS_CODE)
+                                            if (response.StatusCode != ThisAddIn.HTTP_SUCCESS_CODE)
                                             {
                                                 return;
                                             }

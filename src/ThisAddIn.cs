@@ -7,7 +7,7 @@ namespace ElveRo
 {
     public sealed partial class ThisAddIn : Microsoft.Office.Tools.Outlook.OutlookAddInBase
     {
-        public static readonly int HHTTP_SUCCESS_CODE = 200;
+        public static readonly int HTTP_SUCCESS_CODE = 200;
 
         public ThisAddIn(Microsoft.Office.Tools.Outlook.Factory factory, IServiceProvider serviceProvider)
             : base(factory, serviceProvider)
@@ -30,7 +30,7 @@ namespace ElveRo
             if (string.IsNullOrEmpty(Properties.Settings.Default.AccessToken))
             {
                 var response = new ApiClient(new Configuration()).Post("oauth/token");
-                if ((int)response.StatusCode == HHTTP_SUCCESS_CODE)
+                if ((int)response.StatusCode == HTTP_SUCCESS_CODE)
                 {
                     Properties.Settings.Default.AccessToken = (string)JObject.Parse(response.Content)["access_token"];
                     Properties.Settings.Default.Save();
