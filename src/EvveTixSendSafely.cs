@@ -174,8 +174,8 @@ namespace ElveRo
                             {
                                 if (oSendSafelyParameters.action == EvveTixAction.Portal)
                                 {
-                                    PortalApi preport = new PortalApi();
-                                    preport.Configuration.AddDefaultHeader("Authorization", "Bearer " + accessToken);
+                                    PortalApi portalApi = new PortalApi();
+                                    portalApi.Configuration.AddDefaultHeader("Authorization", "Bearer " + accessToken);
 
                                     //for multiple recipients we duplicate one email into several emails for all recipients:
                                     foreach (EmailData recipient in recipients)
@@ -187,7 +187,7 @@ namespace ElveRo
                                         // URL. The break only leaves this recipient loop; the
                                         // attachment loop stops at the status check after the
                                         // using block.
-                                        var pResponse = preport.PortalsSendfilePostWithHttpInfo(recipient.email_address, currentFile, null, null, null, oEmail.Body, null);
+                                        var pResponse = portalApi.PortalsSendfilePostWithHttpInfo(recipient.email_address, currentFile, null, null, null, oEmail.Body, null);
                                         response_status_code = pResponse.StatusCode;
                                         if (response_status_code != ThisAddIn.HTTP_SUCCESS_CODE)
                                             break;
@@ -198,13 +198,13 @@ namespace ElveRo
                                 }
                                 else if (oSendSafelyParameters.action == EvveTixAction.Sign)
                                 {
-                                    SigningApi sa = new SigningApi();
-                                    sa.Configuration.AddDefaultHeader("Authorization", "Bearer " + accessToken);
+                                    SigningApi signingApi = new SigningApi();
+                                    signingApi.Configuration.AddDefaultHeader("Authorization", "Bearer " + accessToken);
 
                                     // One signing request per document, with all recipients passed
                                     // together as a JSON array. So urls gets one entry per
                                     // document, not per recipient.
-                                    var response = sa.SigningRequestPostWithHttpInfo("send", null, null, currentFile, Newtonsoft.Json.JsonConvert.SerializeObject(recipients.ToArray()), null, null, null, null, null, true);
+                                    var response = signingApi.SigningRequestPostWithHttpInfo("send", null, null, currentFile, Newtonsoft.Json.JsonConvert.SerializeObject(recipients.ToArray()), null, null, null, null, null, true);
                                     response_status_code = response.StatusCode;
                                     urls.Add(response.Data.SigningUrl);
                                     if (response.Data.Success != null && !(bool)response.Data.Success)

@@ -125,7 +125,7 @@ namespace ElveRo
                 portalApi.Configuration.AddDefaultHeader("Authorization", "Bearer " + accessToken);
                 ApiResponse<InlineResponse2014> portalDataResult = portalApi.PortalsListPostWithHttpInfo();
 
-                TreeNode prootNode = null;
+                TreeNode portalRootNode = null;
 
                 // Portals are fetched only for the root load, so expanding a folder never re-adds
                 // them.
@@ -144,12 +144,12 @@ namespace ElveRo
                     {
                         // The "Portals" node is created lazily, so it never appears when no portal
                         // matches.
-                        if (prootNode == null)
+                        if (portalRootNode == null)
                         {
-                            prootNode = InsertNode.Add("Portals");
-                            prootNode.Tag = new ItemData(-1, "portal_root", 0);
+                            portalRootNode = InsertNode.Add("Portals");
+                            portalRootNode.Tag = new ItemData(-1, "portal_root", 0);
                         }
-                        TreeNode portalNode = prootNode.Nodes.Add(p.Name);
+                        TreeNode portalNode = portalRootNode.Nodes.Add(p.Name);
                         portalNode.Tag = new ItemData(p.Id ?? -1, p.Name, 0);
                         // An empty child makes the node show an expand arrow until its real
                         // contents are loaded.
@@ -162,9 +162,9 @@ namespace ElveRo
                         };
                     }
                 }
-                if (prootNode != null)
+                if (portalRootNode != null)
                 {
-                    prootNode.Expand();
+                    portalRootNode.Expand();
                 }
             }
 
@@ -173,11 +173,11 @@ namespace ElveRo
             if (result.Data.Success == true)
             {
                 // A folder is a Number1 entry with no extension.
-                foreach (Listing foldersArr in result.Data.Listing.Where(w => w.Type == Listing.TypeEnum.Number1 && string.IsNullOrEmpty(w.Extension)))
+                foreach (Listing folder in result.Data.Listing.Where(w => w.Type == Listing.TypeEnum.Number1 && string.IsNullOrEmpty(w.Extension)))
                 {
-                    TreeNode node = InsertNode.Add(foldersArr.Name);
-                    node.Tag = new ItemData(foldersArr.Id ?? -1, foldersArr.Name, 1);
-                    if (fileInLastSelectedFolderId == foldersArr.Id)
+                    TreeNode node = InsertNode.Add(folder.Name);
+                    node.Tag = new ItemData(folder.Id ?? -1, folder.Name, 1);
+                    if (fileInLastSelectedFolderId == folder.Id)
                     {
                         treeViewFolders.SelectedNode = node;
                     };
@@ -187,7 +187,7 @@ namespace ElveRo
                         // expanded at once, so the user does not have to open it.
                         if (result.Data.Listing.Count(w => w.Type == Listing.TypeEnum.Number1 && string.IsNullOrEmpty(w.Extension)) == 1)
                         {
-                            var subResult = instance.ListingPostWithHttpInfo(new Body((int?)foldersArr.Id));
+                            var subResult = instance.ListingPostWithHttpInfo(new Body((int?)folder.Id));
 
                             if (subResult.StatusCode != HTTP_SUCCESS_CODE)
                             {
@@ -195,21 +195,21 @@ namespace ElveRo
                                 throw new Exception(String.Format("Oops! Something went wrong on EvveTix web site. Response.StatusCode = {0}.\nWe made a note of it and someone will look into this issue shortly.\nIf the problem persists, please restart Outlook or contact EvveTix at support@vendor.example. Sending was canceled", subResult.StatusCode));
                             }
 
-                            foreach (Listing subfoldersArr in subResult.Data.Listing.Where(w => w.Type == Listing.TypeEnum.Number1 && string.IsNullOrEmpty(w.Extension)))
+                            foreach (Listing subfolder in subResult.Data.Listing.Where(w => w.Type == Listing.TypeEnum.Number1 && string.IsNullOrEmpty(w.Extension)))
                             {
-                                TreeNode subnode = node.Nodes.Add(subfoldersArr.Name);
-                                subnode.Tag = new ItemData(subfoldersArr.Id ?? -1, subfoldersArr.Name, 1);
+                                TreeNode subnode = node.Nodes.Add(subfolder.Name);
+                                subnode.Tag = new ItemData(subfolder.Id ?? -1, subfolder.Name, 1);
                                 subnode.Nodes.Add("");
-                                if (fileInLastSelectedFolderId == subfoldersArr.Id)
+                                if (fileInLastSelectedFolderId == subfolder.Id)
                                 {
                                     treeViewFolders.SelectedNode = subnode;
                                 };
                             }
 
-                            foreach (Listing subfileArr in subResult.Data.Listing.Where(w => w.Type == Listing.TypeEnum.Number2))
+                            foreach (Listing subfile in subResult.Data.Listing.Where(w => w.Type == Listing.TypeEnum.Number2))
                             {
-                                TreeNode subnode = node.Nodes.Add(subfileArr.Name);
-                                subnode.Tag = new ItemData(subfileArr.Id ?? -1, subfileArr.Name, 2);
+                                TreeNode subnode = node.Nodes.Add(subfile.Name);
+                                subnode.Tag = new ItemData(subfile.Id ?? -1, subfile.Name, 2);
                             }
                             node.Expand();
                             // Skips the placeholder, because the children have already been
@@ -223,10 +223,10 @@ namespace ElveRo
 
                 // load folders files to the base folder
 
-                foreach (Listing fileArr in result.Data.Listing.Where(w => w.Type == Listing.TypeEnum.Number2))
+                foreach (Listing file in result.Data.Listing.Where(w => w.Type == Listing.TypeEnum.Number2))
                 {
-                    TreeNode node = InsertNode.Add(fileArr.Name);
-                    node.Tag = new ItemData(fileArr.Id ?? -1, fileArr.Name, 2);
+                    TreeNode node = InsertNode.Add(file.Name);
+                    node.Tag = new ItemData(file.Id ?? -1, file.Name, 2);
                 }
             }
 

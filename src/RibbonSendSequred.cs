@@ -80,10 +80,10 @@ namespace ElveRo
         {
             if (e.Control.Context is Inspector)
             {
-                var x = (Inspector)e.Control.Context;
-                if (x.CurrentItem is MailItem)
+                var inspector = (Inspector)e.Control.Context;
+                if (inspector.CurrentItem is MailItem)
                 {
-                    var oEmail = x.CurrentItem as MailItem;
+                    var oEmail = inspector.CurrentItem as MailItem;
 
                     return oEmail;
                 }

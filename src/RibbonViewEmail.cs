@@ -17,8 +17,8 @@ namespace ElveRo
                 if (oApplication.Inspectors.Count > 0)
                 {
                     // The read window that this ribbon belongs to.
-                    var mail = (Microsoft.Office.Interop.Outlook.Inspector)this.Context;
-                    var oEmail = (Microsoft.Office.Interop.Outlook.MailItem)mail.CurrentItem;
+                    var inspector = (Microsoft.Office.Interop.Outlook.Inspector)this.Context;
+                    var oEmail = (Microsoft.Office.Interop.Outlook.MailItem)inspector.CurrentItem;
                     // The cast above throws if the inspector holds something other than a
                     // MailItem; the empty catch then leaves the designer label " " in place. These
                     // three tests are repeated in the click handler, so the label and the dialog
@@ -107,7 +107,7 @@ namespace ElveRo
                                 // has found a non-image attachment, so it is at least 1 whenever
                                 // the division runs.
                                 var notImageAttachmentsCount = OutlookHelper.NotImageAttachmentsCount(ref oEmail);
-                                int x = 0;
+                                int processedAttachmentsCount = 0;
                                 for (int i = 1; i <= oEmail.Attachments.Count; i++)
                                 {
                                     if (!Helper.IsImage(oEmail.Attachments[i].FileName))
@@ -115,8 +115,8 @@ namespace ElveRo
                                         // Progress runs from 20 toward 105 in steps of 85/n using
                                         // integer division. With 4 non-image attachments the steps
                                         // are 20, 41, 62 and 83.
-                                        worker.ReportProgress(20 + 85 * x / notImageAttachmentsCount, String.Format("Processing document no. {0}", x + 1));
-                                        x++;
+                                        worker.ReportProgress(20 + 85 * processedAttachmentsCount / notImageAttachmentsCount, String.Format("Processing document no. {0}", processedAttachmentsCount + 1));
+                                        processedAttachmentsCount++;
                                         var filePath = Path.GetTempPath() + randomDir + "\\" + Path.GetFileName(oEmail.Attachments[i].FileName);
                                         oEmail.Attachments[i].SaveAsFile(filePath);
                                         using (var fs = new FileStream(filePath, FileMode.Open))
