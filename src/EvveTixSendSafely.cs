@@ -52,7 +52,7 @@ namespace ElveRo
                 string errMessage = "";
                 List<EmailData> recipients = new List<EmailData>();
 
-                //4.there must be at least one recipient:
+                //there must be at least one recipient:
                 if (!SendingOptions.GetRecipients(ref oEmail, ref recipients, ref errMessage))
                 {
                     throw new Exception(errMessage);
@@ -431,8 +431,7 @@ namespace ElveRo
                                     message1 = message1 + @"      <p>Once ready, please click on the link(s) below which will take you to our secure document signing page:</p> ";
                                     for (int i = 0; i < urls.Count; i++)
                                     {
-                                        var url = urls[i];
-                                        message1 = message1 + @"      <p>Please click <a style=""background-color:#FFFF00;"" href=""" + url + @""">here</a> to sign document " + (i + 1) + "</p>";
+                                        message1 = message1 + @"      <p>Please click <a style=""background-color:#FFFF00;"" href=""" + urls[i] + @""">here</a> to sign document " + (i + 1) + "</p>";
                                     }
                                 }
                                 else if (urls.Count > 0)

@@ -96,7 +96,7 @@ namespace ElveRo
             {
                 // The synthetic "Portals" node has no server listing, so expanding it never makes
                 // an API call.
-                if (((ItemData)tNode.Tag).ItemName.ToString() == "portal_root")
+                if (((ItemData)tNode.Tag).ItemName == "portal_root")
                 {
                     return;
                 }
@@ -159,7 +159,7 @@ namespace ElveRo
                         if (fileInLastSelectedFolderId == p.Id)
                         {
                             treeViewFolders.SelectedNode = portalNode;
-                        };
+                        }
                     }
                 }
                 if (portalRootNode != null)
@@ -180,14 +180,14 @@ namespace ElveRo
                     if (fileInLastSelectedFolderId == folder.Id)
                     {
                         treeViewFolders.SelectedNode = node;
-                    };
+                    }
                     if (tNode == null)
                     {
                         // When the top level holds exactly one folder, its contents are loaded and
                         // expanded at once, so the user does not have to open it.
                         if (result.Data.Listing.Count(w => w.Type == Listing.TypeEnum.Number1 && string.IsNullOrEmpty(w.Extension)) == 1)
                         {
-                            var subResult = instance.ListingPostWithHttpInfo(new Body((int?)folder.Id));
+                            var subResult = instance.ListingPostWithHttpInfo(new Body(folder.Id));
 
                             if (subResult.StatusCode != HTTP_SUCCESS_CODE)
                             {
@@ -203,7 +203,7 @@ namespace ElveRo
                                 if (fileInLastSelectedFolderId == subfolder.Id)
                                 {
                                     treeViewFolders.SelectedNode = subnode;
-                                };
+                                }
                             }
 
                             foreach (Listing subfile in subResult.Data.Listing.Where(w => w.Type == Listing.TypeEnum.Number2))
@@ -269,7 +269,6 @@ namespace ElveRo
         /// <returns>Has image content</returns>
         internal static bool BodyHtmlContainsImage(string htmlBody, string fileName, ref string imageCid)
         {
-            var htmlContainsImage = false;
             // Captures the text between "cid:"+fileName and the next double quote; the file name
             // is escaped so regex characters in it match literally.
             System.Text.RegularExpressions.Regex r = new System.Text.RegularExpressions.Regex("cid:" + System.Text.RegularExpressions.Regex.Escape(fileName ?? "") + "(.*?)\"");
@@ -280,7 +279,7 @@ namespace ElveRo
                 imageCid = m.Groups[1].ToString();
                 return true;
             }
-            return htmlContainsImage;
+            return false;
         }
 
 

@@ -83,9 +83,7 @@ namespace ElveRo
                 var inspector = (Inspector)e.Control.Context;
                 if (inspector.CurrentItem is MailItem)
                 {
-                    var oEmail = inspector.CurrentItem as MailItem;
-
-                    return oEmail;
+                    return inspector.CurrentItem as MailItem;
                 }
             }
             if (e.Control.Context is Explorer)
@@ -99,9 +97,7 @@ namespace ElveRo
                 // Outlook collections are 1-based, so index 1 is the only selected item.
                 if (selection[1] is MailItem)
                 {
-                    var oEmail = selection[1] as MailItem;
-
-                    return oEmail;
+                    return selection[1] as MailItem;
                 }
             }
             return null;

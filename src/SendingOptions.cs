@@ -82,7 +82,7 @@ namespace ElveRo
                 if (oEmail.CC != null && oEmail.CC.Contains('@'))
                     recipients.Add(new EmailData() { email_address = oEmail.CC });
                 if(oEmail.BCC != null && oEmail.BCC.Contains('@'))
-                    recipients.Add(new EmailData() { email_address = oEmail.BCC }); ;
+                    recipients.Add(new EmailData() { email_address = oEmail.BCC });
             }
 
             // The fallback clears no warning set by the catch above, so warningMsg can hold text
